@@ -157,6 +157,9 @@ namespace AdoAsyncDB
                     gvOrders.DataSource = dr1;
                     gvOrders.DataBind();
                 }
+                // A finished command's handle stays set, so it is swapped for one that is never set and
+                // the next pass waits for the other command.
+                whArr[index] = new ManualResetEvent(false);
             }
             
             // The connection is closed only after both passes of the loop have bound their grids.
