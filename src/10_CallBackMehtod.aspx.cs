@@ -13,6 +13,9 @@ namespace AdoAsyncDB
 {
     public partial class CallBackMehtod : System.Web.UI.Page
     {
+        // Set when CallBackMethod ends, whether or not it bound the grid.
+        private readonly System.Threading.ManualResetEvent bound = new System.Threading.ManualResetEvent(false);
+
         protected void Page_Load(object sender, EventArgs e)
         {
             GetCallBackData();
@@ -37,9 +40,9 @@ namespace AdoAsyncDB
             // cmd is passed as the state object so the callback can get it back and end the same
             // command. The callback runs when the query completes, not on this thread.
             IAsyncResult iResult = cmd.BeginExecuteReader(new AsyncCallback(CallBackMethod), cmd);
-            // The pause gives the query up to one second to finish, and the callback to bind the
-            // grid, before the connection is closed below.
-            System.Threading.Thread.Sleep(1000);
+            // The wait lasts until the callback has bound the grid, however long the query takes,
+            // so the connection is closed below only after that, and while the page is still running.
+            bound.WaitOne();
 
             conn.Close();
         }
@@ -50,15 +53,22 @@ namespace AdoAsyncDB
         /// <param name="IResult">异步方法执行状态</param>
         public void CallBackMethod(IAsyncResult IResult)
         {
-            //获取传递来的cmd数据库命令对象
-            SqlCommand cmd = (SqlCommand)IResult.AsyncState;
-            // The cast depends on the state object being the SqlCommand passed to
-            // BeginExecuteReader in GetCallBackData.
-            SqlDataReader dr = cmd.EndExecuteReader(IResult);
+            try
+            {
+                //获取传递来的cmd数据库命令对象
+                SqlCommand cmd = (SqlCommand)IResult.AsyncState;
+                // The cast depends on the state object being the SqlCommand passed to
+                // BeginExecuteReader in GetCallBackData.
+                SqlDataReader dr = cmd.EndExecuteReader(IResult);
 
-            //获取数据，绑定视图
-            gvData.DataSource = dr;
-            gvData.DataBind();
+                //获取数据，绑定视图
+                gvData.DataSource = dr;
+                gvData.DataBind();
+            }
+            finally
+            {
+                bound.Set();
+            }
 
         
         }

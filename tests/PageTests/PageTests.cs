@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Net;
 using System.Text.RegularExpressions;
+using Npgsql;
 using Xunit;
 
 // Each test gets a page of the site that ./start serves, as a browser does, and checks what the page's
@@ -50,5 +51,17 @@ public class PageTests
     public async Task CallBackMethodBindsTheFirstTwentyCustomers()
     {
         Assert.Equal(Grid(Customers.Take(20)), Rows(await Http.GetStringAsync("10_CallBackMehtod.aspx"), "gvData"));
+
+        // A query that takes longer than a second, held up by a lock in the PostgreSQL that ./start runs, is bound too.
+        await using var pg = new NpgsqlConnection("Host=127.0.0.1;Port=5433;Username=postgres;Database=Northwind");
+        await pg.OpenAsync();
+        await using (var tx = await pg.BeginTransactionAsync())
+        {
+            await new NpgsqlCommand("lock table dbo.customers", pg, tx).ExecuteNonQueryAsync();
+            var page = Http.GetStringAsync("10_CallBackMehtod.aspx");
+            await Task.Delay(2000);
+            await tx.CommitAsync();
+            Assert.Equal(Grid(Customers.Take(20)), Rows(await page, "gvData"));
+        }
     }
 }
