@@ -127,43 +127,49 @@ namespace AdoAsyncDB
             cmd.Connection = conn;
             conn.Open();
 
-            iResult2 = cmd1.BeginExecuteReader();
-            iResult1 = cmd.BeginExecuteReader();
-            WaitHandle wh2 = iResult2.AsyncWaitHandle;
-            WaitHandle wh1 = iResult1.AsyncWaitHandle;
-            // As in GetWaitAllData, index 0 is cmd1 with gvCustomers and index 1 is cmd with
-            // gvOrders.
-            whArr[0] = wh2;
-            whArr[1] = wh1;
-
-            int i;
-            // There are two passes, one for each started command. Each pass handles whichever
-            // query WaitAny reports as finished.
-            for (i = 0; i < 2; i++)
+            try
             {
-                // WaitAny blocks until at least one handle in whArr is signalled and returns that
-                // handle's array index.
-                int index = WaitHandle.WaitAny(whArr);
+                iResult2 = cmd1.BeginExecuteReader();
+                iResult1 = cmd.BeginExecuteReader();
+                WaitHandle wh2 = iResult2.AsyncWaitHandle;
+                WaitHandle wh1 = iResult1.AsyncWaitHandle;
+                // As in GetWaitAllData, index 0 is cmd1 with gvCustomers and index 1 is cmd with
+                // gvOrders.
+                whArr[0] = wh2;
+                whArr[1] = wh1;
 
-                if (index == 0)
+                int i;
+                // There are two passes, one for each started command. Each pass handles whichever
+                // query WaitAny reports as finished.
+                for (i = 0; i < 2; i++)
                 {
-                    dr2 = cmd1.EndExecuteReader(iResult2);
-                    gvCustomers.DataSource = dr2;
-                    gvCustomers.DataBind();
+                    // WaitAny blocks until at least one handle in whArr is signalled and returns that
+                    // handle's array index.
+                    int index = WaitHandle.WaitAny(whArr);
+
+                    if (index == 0)
+                    {
+                        dr2 = cmd1.EndExecuteReader(iResult2);
+                        gvCustomers.DataSource = dr2;
+                        gvCustomers.DataBind();
+                    }
+                    else if (index == 1)
+                    {
+                        dr1 = cmd.EndExecuteReader(iResult1);
+                        gvOrders.DataSource = dr1;
+                        gvOrders.DataBind();
+                    }
+                    // A finished command's handle stays set, so it is swapped for one that is never set and
+                    // the next pass waits for the other command.
+                    whArr[index] = new ManualResetEvent(false);
                 }
-                else if (index == 1)
-                {
-                    dr1 = cmd.EndExecuteReader(iResult1);
-                    gvOrders.DataSource = dr1;
-                    gvOrders.DataBind();
-                }
-                // A finished command's handle stays set, so it is swapped for one that is never set and
-                // the next pass waits for the other command.
-                whArr[index] = new ManualResetEvent(false);
             }
-            
-            // The connection is closed only after both passes of the loop have bound their grids.
-            conn.Close();
+            finally
+            {
+                // The connection is closed after both passes of the loop have bound their grids, or
+                // as soon as one of them fails.
+                conn.Close();
+            }
 
 
 
