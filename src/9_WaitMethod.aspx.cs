@@ -60,16 +60,16 @@ namespace AdoAsyncDB
         {
             SqlConnection conn;
             SqlCommand cmd = new SqlCommand();
-            SqlCommand cmd1 = new SqlCommand();
+            SqlCommand cmd2 = new SqlCommand();
             SqlDataReader dr1, dr2;
             IAsyncResult iResult1, iResult2;
             WaitHandle[] whArr = new WaitHandle[2];
             conn = new SqlConnection();
             //定义连接字符串
             conn.ConnectionString = ConfigurationManager.ConnectionStrings["NorthWindDB"].ConnectionString;
-            cmd1.CommandText = "select * from customers where companyName='Alfreds Futterkiste'";
-            cmd1.CommandType = CommandType.Text;//指定命令类型
-            cmd1.Connection = conn;
+            cmd2.CommandText = "select * from customers where companyName='Alfreds Futterkiste'";
+            cmd2.CommandType = CommandType.Text;//指定命令类型
+            cmd2.Connection = conn;
 
             cmd.CommandText = "select top 50 Customers.CompanyName,Customers.ContactName,customers.ContactTitle,\r\n                            orders.OrderID,Orders.OrderDate,Orders.RequiredDate,orders.ShippedDate\r\n                            from Orders,Customers\r\n                            where Orders.CustomerID=customers.CustomerID\r\n                            order by customers.CompanyName,customers.ContactName";
             cmd.CommandType = CommandType.Text;//指定命令类型
@@ -78,11 +78,11 @@ namespace AdoAsyncDB
 
             // Both commands are started before either is ended, so the two queries are in progress
             // at the same time.
-            iResult2 = cmd1.BeginExecuteReader();
+            iResult2 = cmd2.BeginExecuteReader();
             iResult1 = cmd.BeginExecuteReader();
             WaitHandle wh2 = iResult2.AsyncWaitHandle;
             WaitHandle wh1 = iResult1.AsyncWaitHandle;
-            // The array order sets the meaning of the indexes: 0 is cmd1, the single-customer
+            // The array order sets the meaning of the indexes: 0 is cmd2, the single-customer
             // query, and 1 is cmd, the orders query.
             whArr[0] = wh2;
             whArr[1] = wh1;
@@ -92,7 +92,7 @@ namespace AdoAsyncDB
             WaitHandle.WaitAll(whArr);
             // Each EndExecuteReader must get the IAsyncResult returned by its own command's
             // BeginExecuteReader.
-            dr2 = cmd1.EndExecuteReader(iResult2);
+            dr2 = cmd2.EndExecuteReader(iResult2);
             dr1 = cmd.EndExecuteReader(iResult1);
 
             gvCustomers.DataSource = dr2;
@@ -111,16 +111,16 @@ namespace AdoAsyncDB
         {
             SqlConnection conn;
             SqlCommand cmd = new SqlCommand();
-            SqlCommand cmd1 = new SqlCommand();
+            SqlCommand cmd2 = new SqlCommand();
             SqlDataReader dr1, dr2;
             IAsyncResult iResult1, iResult2;
             WaitHandle[] whArr = new WaitHandle[2];
             conn = new SqlConnection();
             //定义连接字符串
             conn.ConnectionString = ConfigurationManager.ConnectionStrings["NorthWindDB"].ConnectionString;
-            cmd1.CommandText = "select * from customers where companyName='Alfreds Futterkiste'";
-            cmd1.CommandType = CommandType.Text;//指定命令类型
-            cmd1.Connection = conn;
+            cmd2.CommandText = "select * from customers where companyName='Alfreds Futterkiste'";
+            cmd2.CommandType = CommandType.Text;//指定命令类型
+            cmd2.Connection = conn;
 
             cmd.CommandText = "select top 5 Customers.CompanyName,Customers.ContactName,customers.ContactTitle,\r\n                            orders.OrderID,Orders.OrderDate,Orders.RequiredDate,orders.ShippedDate\r\n                            from Orders,Customers\r\n                            where Orders.CustomerID=customers.CustomerID\r\n                            order by customers.CompanyName,customers.ContactName";
             cmd.CommandType = CommandType.Text;//指定命令类型
@@ -129,11 +129,11 @@ namespace AdoAsyncDB
 
             try
             {
-                iResult2 = cmd1.BeginExecuteReader();
+                iResult2 = cmd2.BeginExecuteReader();
                 iResult1 = cmd.BeginExecuteReader();
                 WaitHandle wh2 = iResult2.AsyncWaitHandle;
                 WaitHandle wh1 = iResult1.AsyncWaitHandle;
-                // As in GetWaitAllData, index 0 is cmd1 with gvCustomers and index 1 is cmd with
+                // As in GetWaitAllData, index 0 is cmd2 with gvCustomers and index 1 is cmd with
                 // gvOrders.
                 whArr[0] = wh2;
                 whArr[1] = wh1;
@@ -149,7 +149,7 @@ namespace AdoAsyncDB
 
                     if (index == 0)
                     {
-                        dr2 = cmd1.EndExecuteReader(iResult2);
+                        dr2 = cmd2.EndExecuteReader(iResult2);
                         gvCustomers.DataSource = dr2;
                         gvCustomers.DataBind();
                     }
